@@ -1,0 +1,7 @@
+namespace cyviRix.Prm.Client.Data
+{
+	public static class MobileSetup
+	{
+		public static string PrmWebIndexUrl { get; set; }
+	}
+}

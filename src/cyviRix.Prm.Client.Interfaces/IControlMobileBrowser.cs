@@ -1,0 +1,7 @@
+namespace cyviRix.Prm.Client.Interfaces
+{
+	public interface IControlMobileBrowser
+	{
+		void ReloadCurrentPage();
+	}
+}

@@ -1,0 +1,9 @@
+namespace cyviRix.Prm.Client.Interfaces
+{
+	public interface IControlPrmBrowser
+	{
+		IPrmForm ParentForm { get; set; }
+		bool IsDisposed { get; }
+		void CreateControl();
+	}
+}

@@ -1,0 +1,6 @@
+namespace cyviRix.Prm.Client.Interfaces
+{
+	public interface IPrmForm
+	{
+	}
+}
