@@ -95,13 +95,13 @@ namespace CefSharp
 
 	public enum CefMenuCommand
 	{
-		CustomFirst = 220
+		CustomFirst = 1000
 	}
 
 	public enum CefErrorCode
 	{
-		Failed = -2,
-		UnknownUrlScheme = -302
+		Failed,
+		UnknownUrlScheme
 	}
 
 	public class AddressChangedEventArgs : EventArgs

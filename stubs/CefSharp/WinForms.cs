@@ -69,16 +69,17 @@ namespace CefSharp.WinForms
 			}
 			MenuModel model = new MenuModel();
 			MenuHandler.OnBeforeContextMenu(this, core, null, null, model);
+			if (model.Count == 0)
+			{
+				return;
+			}
 			ContextMenuStrip menu = new ContextMenuStrip();
 			for (int i = 0; i < model.Count; i++)
 			{
 				CefMenuCommand commandId = model.GetCommandIdAt(i);
 				menu.Items.Add(model.GetLabelAt(i), null, (sender, args) => MenuHandler.OnContextMenuCommand(this, core, null, null, commandId, default(CefEventFlags)));
 			}
-			if (model.Count > 0)
-			{
-				menu.Show(this, e.Location);
-			}
+			menu.Show(this, e.Location);
 		}
 	}
 }

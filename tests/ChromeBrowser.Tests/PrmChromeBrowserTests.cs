@@ -118,12 +118,12 @@ namespace ChromeBrowser.Tests
 		public void ContextMenuOffersDebugItemsOnlyWhenAllowed()
 		{
 			PrmChromeBrowser browser = Show(new PrmChromeBrowser());
-			Assert.Empty(Menu(browser));
+			Assert.Empty(Labels(browser));
 			browser.IsCefSupportMode = true;
-			Assert.Equal(new[] { "Show DevTools" }, Menu(browser));
+			Assert.Equal(new[] { "Show DevTools" }, Labels(browser));
 			int debugged = 0;
 			browser.UpdateDebuging(true, () => debugged++);
-			Assert.Equal(new[] { "Show DevTools", "Reload Page", "Open in Default Browser" }, Menu(browser));
+			Assert.Equal(new[] { "Show DevTools", "Reload Page", "Open in Default Browser" }, Labels(browser));
 
 			MobileBrowser mobile = new MobileBrowser();
 			browser.MobileBrowser = mobile;
@@ -189,18 +189,22 @@ namespace ChromeBrowser.Tests
 			return browser;
 		}
 
-		private static string[] Menu(PrmChromeBrowser browser)
+		private static MenuModel Menu(PrmChromeBrowser browser)
 		{
 			MenuModel model = new MenuModel();
 			browser.Browser.MenuHandler.OnBeforeContextMenu(browser.Browser, browser.Browser.GetBrowser(), null, null, model);
+			return model;
+		}
+
+		private static string[] Labels(PrmChromeBrowser browser)
+		{
+			MenuModel model = Menu(browser);
 			return Enumerable.Range(0, model.Count).Select(model.GetLabelAt).ToArray();
 		}
 
 		private static void Command(PrmChromeBrowser browser, int index)
 		{
-			MenuModel model = new MenuModel();
-			browser.Browser.MenuHandler.OnBeforeContextMenu(browser.Browser, browser.Browser.GetBrowser(), null, null, model);
-			browser.Browser.MenuHandler.OnContextMenuCommand(browser.Browser, browser.Browser.GetBrowser(), null, null, model.GetCommandIdAt(index), default(CefEventFlags));
+			browser.Browser.MenuHandler.OnContextMenuCommand(browser.Browser, browser.Browser.GetBrowser(), null, null, Menu(browser).GetCommandIdAt(index), default(CefEventFlags));
 		}
 
 		private static string Source(PrmChromeBrowser browser)
