@@ -34,8 +34,10 @@ namespace ChromeBrowser.Tests
 		public void LoadHtmlAndLoadPdfAreServedThroughTheRegisteredSchemes()
 		{
 			ChromeBrowserUtil.Initialize(new ChromeBrowserSettings());
-			PrmChromeBrowser browser = Show(new PrmChromeBrowser());
-			Load(browser, () => Wait(browser.LoadHtml("<p>html</p>")));
+			PrmChromeBrowser browser = new PrmChromeBrowser();
+			Task<bool> loading = browser.LoadHtml("<p>html</p>");
+			Load(browser, () => Show(browser));
+			Assert.True(Wait(loading));
 			Assert.Equal("largehtml://x", browser.Address);
 			Assert.Equal("<p>html</p>", Source(browser));
 			Load(browser, () => Wait(browser.LoadPdf(Encoding.UTF8.GetBytes("%PDF-1.4"))));
