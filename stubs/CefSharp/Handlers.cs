@@ -9,12 +9,12 @@ namespace CefSharp
 	{
 		internal byte[] Data { get; private set; }
 
-		public static ResourceHandler FromString(string text, Encoding encoding = null, bool autoDisposeStream = false, string mimeType = "text/html")
+		public static ResourceHandler FromString(string text, Encoding encoding, bool autoDisposeStream, string mimeType)
 		{
 			return FromByteArray((encoding ?? Encoding.UTF8).GetBytes(text), mimeType);
 		}
 
-		public static ResourceHandler FromByteArray(byte[] data, string mimeType = "text/html")
+		public static ResourceHandler FromByteArray(byte[] data, string mimeType)
 		{
 			return new ResourceHandler { Data = data };
 		}
