@@ -34,6 +34,7 @@ namespace ChromeBrowser.Tests
 		public void LoadHtmlAndLoadPdfAreServedThroughTheRegisteredSchemes()
 		{
 			ChromeBrowserUtil.Initialize(new ChromeBrowserSettings());
+			Assert.Equal(TimeSpan.FromMilliseconds(500), CefSharpSettings.WcfTimeout);
 			PrmChromeBrowser browser = new PrmChromeBrowser();
 			Task<bool> loading = browser.LoadHtml("<p>html</p>");
 			Load(browser, () => Show(browser));

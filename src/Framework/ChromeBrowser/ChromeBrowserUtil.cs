@@ -49,7 +49,7 @@ namespace ChromeBrowser
 
 			CefSharpSettings.SubprocessExitIfParentProcessClosed = true;
 			CefSharpSettings.WcfEnabled = true;
-			CefSharpSettings.WcfTimeout = new TimeSpan(500);
+			CefSharpSettings.WcfTimeout = TimeSpan.FromMilliseconds(500);
 			Cef.Initialize(settings);
 		}
 
