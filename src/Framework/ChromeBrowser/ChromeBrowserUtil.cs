@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using CefSharp;
 using CefSharp.OffScreen;
 using cyviRix.Prm.Client.Data;
-using Task =  System.Threading.Tasks.Task;
 
 namespace ChromeBrowser
 {
