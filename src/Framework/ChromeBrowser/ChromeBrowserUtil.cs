@@ -18,7 +18,7 @@ namespace ChromeBrowser
 	{
 		private static bool enableHighDPISupport = false;
 
-		public static void Initialize(ChromeBrowserSettings cefSettings)
+		public static void Initialize(ChromeBrowserSettings browserSettings)
 		{
 			CefSettings settings = new CefSettings
 			{
@@ -28,7 +28,7 @@ namespace ChromeBrowser
 
 			settings.CefCommandLineArgs.Add("enable-media-stream", "1");
 
-			if (cefSettings.enableDebug)
+			if (browserSettings.enableDebug)
 			{
 				settings.LogSeverity = LogSeverity.Error;
 				settings.RemoteDebuggingPort = 9222;
@@ -39,7 +39,7 @@ namespace ChromeBrowser
 				Cef.EnableHighDPISupport();
 			}
 
-			if (!cefSettings.enableHardwareAcceleration)
+			if (!browserSettings.enableHardwareAcceleration)
 			{
 				settings.CefCommandLineArgs.Add("disable-gpu", "");
 			}
