@@ -12,7 +12,7 @@ namespace ChromeBrowser
 			_parent = parent;
 		}
 
-		private void Target()
+		private void FocusParentControl()
 		{
 			_parent.Parent.Focus();
 		}
@@ -21,7 +21,7 @@ namespace ChromeBrowser
 		{
 			if (!browser.IsPopup)
 			{
-				_parent.InvokeOnUiThreadIfRequired(Target);
+				_parent.InvokeOnUiThreadIfRequired(FocusParentControl);
 			}
 			base.OnGotFocus(chromiumWebBrowser, browser);
 		}
